@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using AstroAlgo;
 using Microsoft.AppCenter.Analytics;
 using Plugin.InAppBilling;
 using Xamarin.Essentials;

@@ -97,7 +97,7 @@ namespace Sidereal.Shared
 
         private async Task ProcessData()
         {
-            var client = new RestClient("https://maps.googleapis.com");
+            var client = new RestClient(Settings.settingTimeZoneApiUrl);
             var request = new RestRequest("maps/api/timezone/json");
             // The invariant culture keeps "." as the decimal mark and "," only between the two
             // values. With 48.85 and 2.35, that gives "48.85,2.35" rather than "48,85,2,35" under

@@ -21,6 +21,7 @@ namespace Sidereal.Shared
         private const string promotionalPageAlreadyDisplayed = "promotionalPageAlreadyDisplayed";
         private const string timeBefore1330 = "timeBefore1330";
         private const string lastLongEntered = "LastLongEntered";
+        private const string timeZoneApiUrl = "TimeZoneApiUrl";
 
         private static readonly bool purchasedDefault = false;
         private static readonly bool setting1330Default = false;
@@ -33,6 +34,7 @@ namespace Sidereal.Shared
         private static readonly bool promotionalPageAlreadyDisplayedDefault = false;
         private static readonly int timeBefore1330Default = 0;
         private static readonly Double settinglastLongEnteredDefault = 0;
+        private static readonly string settingTimeZoneApiUrlDefault = "https://maps.googleapis.com";
 
 
        public static bool settingPurchased
@@ -163,6 +165,17 @@ namespace Sidereal.Shared
             set
             {
                 Preferences.Set(lastLongEntered, value);
+            }
+        }
+        public static string settingTimeZoneApiUrl
+        {
+            get
+            {
+                return Preferences.Get(timeZoneApiUrl, settingTimeZoneApiUrlDefault);
+            }
+            set
+            {
+                Preferences.Set(timeZoneApiUrl, value);
             }
         }
     }

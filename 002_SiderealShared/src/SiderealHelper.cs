@@ -24,7 +24,7 @@ namespace Sidereal.Shared
 
         public async Task<SiderealData> GetSiderealData()
         {
-            var client = new RestClient("https://maps.googleapis.com");
+            var client = new RestClient(Settings.settingTimeZoneApiUrl);
             var request = new RestRequest("maps/api/timezone/json");
 
             // Invariant culture keeps the dot as decimal separator, so a comma locale cannot blur
