@@ -50,11 +50,12 @@ namespace Sidereal.Host
 
         public void Start()
         {
+            // This thread becomes the UI thread before the app is made, so its awaits come back here.
             Loop.RunUntil(() => true, TimeSpan.Zero);
             App = new App();
-            App.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(Application.MainPage)) Show(); };
-            App.ModalPushed += (sender, e) => Show();
-            App.ModalPopped += (sender, e) => Show();
+            App.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(Application.MainPage)) ShowLater(); };
+            App.ModalPushed += (sender, e) => ShowLater();
+            App.ModalPopped += (sender, e) => ShowLater();
             App.SendStart();
             Show();
         }
@@ -76,6 +77,9 @@ namespace Sidereal.Host
                 yield return navigation.CurrentPage;
         }
 
+        // As a renderer does, pages are shown once the change that shows them is over.
+        private void ShowLater() => Loop.Post(_ => Show(), null);
+
         private void Show()
         {
             var now = OnScreen().ToList();
@@ -86,11 +90,11 @@ namespace Sidereal.Host
                 page.IsPlatformEnabled = true;
                 page.SendAppearing();
                 if (page is MasterDetailPage menu)
-                    menu.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(MasterDetailPage.Detail)) Show(); };
+                    menu.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(MasterDetailPage.Detail)) ShowLater(); };
                 if (page is NavigationPage navigation)
                 {
-                    navigation.Pushed += (sender, e) => Show();
-                    navigation.Popped += (sender, e) => Show();
+                    navigation.Pushed += (sender, e) => ShowLater();
+                    navigation.Popped += (sender, e) => ShowLater();
                 }
             }
             if (now.Last() != shown.LastOrDefault())
@@ -103,7 +107,7 @@ namespace Sidereal.Host
             Alerts.Add(alert);
             var accept = alert.Accept != null && AnswerAlert(alert);
             Console.WriteLine($"Alert: {alert.Title}: {alert.Message} [{alert.Accept}/{alert.Cancel}] -> {(accept ? alert.Accept : alert.Cancel)}");
-            alert.SetResult(accept);
+            Loop.Post(_ => alert.SetResult(accept), null);
         }
 
         public T Find<T>(Func<T, bool> match = null) where T : Element =>

@@ -61,7 +61,7 @@ namespace Sidereal.Tests
         public void ReminderComesTheSetLeadBefore1330AndIsShown()
         {
             // A longitude whose 13:30:30 LST falls 15 minutes after the next whole minute.
-            var remindAt = DateTime.Now.AddSeconds(3);
+            var remindAt = DateTime.Now.AddSeconds(10);
             remindAt = remindAt.Date.AddHours(remindAt.Hour).AddMinutes(remindAt.Minute + 1);
             var hours = 13.5083 - TimeConverter.ToSiderealTime(remindAt.AddMinutes(15).ToUniversalTime()).TotalHours;
             var longitude = ((hours * 15 % 360) + 540) % 360 - 180;
@@ -75,7 +75,7 @@ namespace Sidereal.Tests
 
             RunUntil(() => received != DateTime.MinValue, 90);
 
-            Assert.InRange(received, remindAt, remindAt.AddSeconds(5));
+            Assert.True(received >= remindAt && received < remindAt.AddSeconds(5), $"{received:O} for {remindAt:O}");
             Assert.Contains("Notification: Sidereal Time: 15 minutes until it's 13:30 Sidereal Time!", output.ToString());
         }
     }
