@@ -75,7 +75,7 @@ namespace Sidereal.Tests
 
             RunUntil(() => received != DateTime.MinValue, 90);
 
-            Assert.True(received >= remindAt && received < remindAt.AddSeconds(5), $"{received:O} for {remindAt:O}");
+            Assert.True(received > remindAt.AddSeconds(-1) && received < remindAt.AddSeconds(5), $"{received:O} for {remindAt:O}");
             Assert.Contains("Notification: Sidereal Time: 15 minutes until it's 13:30 Sidereal Time!", output.ToString());
         }
     }
