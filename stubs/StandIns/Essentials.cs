@@ -79,7 +79,6 @@ namespace Xamarin.Essentials
 
     public enum PermissionStatus
     {
-        Unknown,
         Denied,
         Granted
     }

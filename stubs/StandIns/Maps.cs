@@ -25,31 +25,15 @@ namespace Xamarin.Forms.Maps
         public double Longitude { get; }
     }
 
+    // The map draws nothing, so a region is only a name for the calls that set it.
     public struct Distance
     {
-        private Distance(double meters)
-        {
-            Meters = meters;
-        }
-
-        public double Meters { get; }
-
-        public static Distance FromKilometers(double kilometers) => new Distance(kilometers * 1000);
+        public static Distance FromKilometers(double kilometers) => default;
     }
 
     public sealed class MapSpan
     {
-        private MapSpan(Position center, Distance radius)
-        {
-            Center = center;
-            Radius = radius;
-        }
-
-        public Position Center { get; }
-
-        public Distance Radius { get; }
-
-        public static MapSpan FromCenterAndRadius(Position center, Distance radius) => new MapSpan(center, radius);
+        public static MapSpan FromCenterAndRadius(Position center, Distance radius) => new MapSpan();
     }
 
     public class PinClickedEventArgs : EventArgs
@@ -75,9 +59,9 @@ namespace Xamarin.Forms.Maps
 
         public IList<Pin> Pins { get; } = new List<Pin>();
 
-        public MapSpan VisibleRegion { get; private set; }
-
-        // A renderer would move the camera here; there is none, so the region is only kept.
-        public void MoveToRegion(MapSpan mapSpan) => VisibleRegion = mapSpan;
+        // A renderer would move the camera here; there is none.
+        public void MoveToRegion(MapSpan mapSpan)
+        {
+        }
     }
 }
