@@ -3,6 +3,7 @@
 // modal stack change), answers alerts, and takes the user's taps and typing as commands.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Sidereal.Shared;
 using Xamarin.Essentials;
@@ -135,6 +136,12 @@ namespace Sidereal.Host
                 case "click":
                     Find<Button>(button => button.Text == argument).SendClicked();
                     break;
+                case "date":
+                    Find<DatePicker>().Date = DateTime.ParseExact(argument, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+                    break;
+                case "time":
+                    Find<TimePicker>().Time = TimeSpan.ParseExact(argument, @"hh\:mm", CultureInfo.InvariantCulture);
+                    break;
                 case "switch":
                     Find<Switch>().IsToggled = argument == "on";
                     break;
@@ -178,6 +185,8 @@ namespace Sidereal.Host
                     case Button button: yield return "  (" + button.Text + ")"; break;
                     case Entry entry: yield return "  " + entry.Placeholder + ": " + entry.Text; break;
                     case Picker picker: yield return "  [" + picker.SelectedItem + "]"; break;
+                    case DatePicker date: yield return "  date " + date.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture); break;
+                    case TimePicker time: yield return "  time " + time.Time.ToString(@"hh\:mm"); break;
                     case Switch toggle: yield return "  switch " + (toggle.IsToggled ? "on" : "off"); break;
                     case ListView list when list.ItemsSource != null: foreach (var item in list.ItemsSource) yield return "  - " + item; break;
                     case Map map: foreach (var pin in map.Pins) yield return $"  map ({map.MapType}): pin \"{pin.Label}\" at {pin.Position.Latitude}, {pin.Position.Longitude}"; break;
