@@ -110,7 +110,7 @@ namespace Sidereal.Shared
 		     
 		     stopRunningTimer = false;
 
-			 indicator = new ActivityIndicator { Color = Color.Blue };
+			 indicator = indicator ?? new ActivityIndicator { Color = Color.Blue };
 		     indicator.IsVisible = true;
 		     indicator.IsRunning = true;
 		     if (!stack.Children.Contains(indicator))
@@ -264,13 +264,16 @@ namespace Sidereal.Shared
 			  }
 	          catch (FeatureNotEnabledException)
 			  {
+                  await DisplayAlert("Error Getting Location", "Can not continue, try again.", "OK");
 			  }
 			  catch (PermissionException)
 			  {
+                  await DisplayAlert("Error Getting Location", "Can not continue, try again.", "OK");
 			  }			 
 			  catch (Exception)
 			  {
 				     // Unable to get location
+                  await DisplayAlert("Error Getting Location", "Can not continue, try again.", "OK");
 			  }
          }
         

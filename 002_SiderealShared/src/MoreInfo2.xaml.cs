@@ -108,6 +108,14 @@ namespace Sidereal.Shared
             request.AddParameter("timestamp", DateTime.UtcNow.ToTimestamp());
             request.AddParameter("key", "YOUR_GOOGLE_MAPS_API_KEY");
             var response = await client.ExecuteAsync<GoogleTimeZone>(request);
+            // A failed request leaves no data: the user is told, and no rows are added.
+            if (response.Data == null)
+            {
+                indicator.IsVisible = false;
+                indicator.IsRunning = false;
+                await DisplayAlert("Error Getting Time Zone", "Can not continue, try again.", "OK");
+                return;
+            }
 
             // Both offsets are in seconds. A rawOffset of -18000 plus a dstOffset of 3600 gives
             // UTC minus 4 hours. Marking the kind as Local only labels the value; formatting
@@ -178,6 +186,7 @@ namespace Sidereal.Shared
 
             // Column 0 holds the caption and column 1 the value. The row index sets the display
             // order.
+            grid.Children.Clear();
             grid.Children.Add(localTimeLabel, 0, 0);
             grid.Children.Add(localTime, 1, 0);
             grid.Children.Add(localSiderealTimeLabel, 0, 1);

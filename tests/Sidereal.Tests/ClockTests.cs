@@ -48,6 +48,19 @@ namespace Sidereal.Tests
         }
 
         [Fact]
+        public void LocationLostBeforeItIsReadIsReported()
+        {
+            SetLocation("34.05,-118.24");
+            Settings.settingAppOpenCount = 4;
+            // Location is turned off while the rate prompt is up, after permission was granted.
+            host.AnswerAlert = alert => { SetLocation(null); return false; };
+            StartAgain();
+            host.Loop.Run(TimeSpan.FromSeconds(0.5));
+
+            Assert.Contains("Error Getting Location", AlertTitles);
+        }
+
+        [Fact]
         public void EveryFifthOpenAsksForARating()
         {
             SetLocation("34.05,-118.24");
@@ -91,6 +104,19 @@ namespace Sidereal.Tests
 
             host.Do("click", "Close");
             Assert.IsType<DigitalClockLocal>(host.Top);
+        }
+
+        [Fact]
+        public void FailedTimeZoneLookupIsReported()
+        {
+            SetLocation("34.05,-118.24");
+            StartAgain();
+            Settings.settingTimeZoneApiUrl = "http://localhost:9/";
+
+            host.Do("pin");
+            RunUntil(() => AlertTitles.Contains("Error Getting Time Zone"));
+            Assert.IsType<MoreInfo2>(host.Top);
+            Assert.False(host.Find<ActivityIndicator>().IsRunning);
         }
     }
 }
