@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Sidereal.Tests
 {
-    // J7: Search Address.
+    // Search Address.
     public class AddressTests : AppTest
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Sidereal.Tests
 {
-    // J4, J5: the local clock with its map, and More Info behind the pin.
+    // The local clock with its map, and More Info behind the pin.
     public class ClockTests : AppTest
     {
         static readonly Regex Lst = new Regex(@"^\d\d:\d\d:\d\d LST$");

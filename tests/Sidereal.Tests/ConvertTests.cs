@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Sidereal.Tests
 {
-    // J6: LST from a typed longitude, date and time.
+    // LST from a typed longitude, date and time.
     public class ConvertTests : AppTest
     {
         // Meeus' example 12.b instant (GMST 08:34:57) on this machine's clock.

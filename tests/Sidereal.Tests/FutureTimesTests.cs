@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Sidereal.Tests
 {
-    // J9: the next 13:30 LST times.
+    // The next 13:30 LST times.
     public class FutureTimesTests : AppTest
     {
         [Fact]

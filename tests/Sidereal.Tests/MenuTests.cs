@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Sidereal.Tests
 {
-    // J3: the side menu.
+    // The side menu.
     public class MenuTests : AppTest
     {
         MasterPage Menu => (MasterPage)Main.Master;

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Sidereal.Tests
 {
-    // J10 - J13: About, Contact Us, Settings and Pro.
+    // About, Contact Us, Settings and Pro.
     public class PageTests : AppTest
     {
         [Fact]

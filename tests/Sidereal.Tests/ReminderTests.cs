@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Sidereal.Tests
 {
-    // J8, J14: the 13:30 LST reminders, behind the Pro gate.
+    // The 13:30 LST reminders, behind the Pro gate.
     public class ReminderTests : AppTest
     {
         void OpenAsPro()

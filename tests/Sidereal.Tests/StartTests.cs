@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Sidereal.Tests
 {
-    // J1, J2: the start and the promotional page.
+    // The start and the promotional page.
     public class StartTests : AppTest
     {
         [Fact]
