@@ -67,11 +67,11 @@ namespace Sidereal.Shared
             return location;
         }
 
-        private static readonly object _object = new object();
+        private static readonly object notificationLock = new object();
         public static void CreateNotifications(double longitude)
         {
             // Serializes concurrent calls so two scheduling passes never interleave.
-            lock (_object)
+            lock (notificationLock)
             {
                 try
                 {
